@@ -1,0 +1,58 @@
+using System;
+using System.Threading;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace pelbeDex.Apps.TiVoReader
+{
+	public class Global
+	{
+		/// <summary>
+		/// Used to restore the window of the instance that is already running.
+		/// </summary>
+		[DllImport("User32.dll")]
+		public static extern int ShowWindowAsync(IntPtr hWnd, int swCommand);
+
+		[STAThread]
+		static void Main(string[] args)
+		{
+			// See if we are already running.
+			Process[] processes = Process.GetProcessesByName("TiVoReader");
+
+			// The count includes this process, so 1 means no other instance. Otherwise
+			// processes[0] is assumed to be the other instance and is restored in its place.
+			if (processes.Length == 1)
+			{
+				Application.EnableVisualStyles();
+				Application.DoEvents();
+
+				Application.ThreadException += new ThreadExceptionEventHandler(Application_ThreadException);
+				Application.Run(new frmMain()); 
+			}
+			else
+			{
+				// Show the current process
+				ShowWindowAsync(processes[0].MainWindowHandle, 2);
+				ShowWindowAsync(processes[0].MainWindowHandle, 9); // SW_RESTORE
+			}
+		}
+
+		/// <summary>
+		/// Unhandled UI-thread exceptions open the bug form carrying the exception.
+		/// ConfigurationException gets a plain message box instead.
+		/// </summary>
+		private static void Application_ThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
+		{
+			if(e.Exception is System.Configuration.ConfigurationException)
+			{
+				MessageBox.Show("There was a problem submitting your bug. " + e.Exception.Message);
+			}
+			else
+			{
+				frmBug oBug = new frmBug(e.Exception);
+				oBug.ShowDialog();
+			}
+		}
+	}
+}
