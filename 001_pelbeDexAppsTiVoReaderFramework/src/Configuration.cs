@@ -220,9 +220,9 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 		#region Methods
 		public static Configuration OpenConfiguration()
 		{
-			string baseLocation		= Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\TiVoReader";
-			string configLocation	= Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\TiVoReader\\Config.xml";
-			string feedInfoLocation = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\TiVoReader\\FeedInfo.xml";
+			string baseLocation		= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TiVoReader");
+			string configLocation	= Path.Combine(baseLocation, "Config.xml");
+			string feedInfoLocation = Path.Combine(baseLocation, "FeedInfo.xml");
 			
 			return OpenConfiguration(baseLocation, configLocation, feedInfoLocation);
 		}
@@ -593,8 +593,8 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 			}
 		}
 		/// <summary>
-		/// Folder names are joined with a backslash, so OutputPath is expected without a trailing
-		/// separator.
+		/// Folder names are joined to OutputPath with Path.Combine, so a trailing separator does no
+		/// harm.
 		/// </summary>
 		private void VerifyFolderExists(string directoryName)
 		{
@@ -603,9 +603,9 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 				throw new ArgumentException("Output Path Not Set");
 			}
 
-			if(Directory.Exists(m_outputPath + "\\" + directoryName) == false)
+			if(Directory.Exists(Path.Combine(m_outputPath, directoryName)) == false)
 			{
-				Directory.CreateDirectory(m_outputPath + "\\" + directoryName);
+				Directory.CreateDirectory(Path.Combine(m_outputPath, directoryName));
 			}
 		}
 
@@ -616,10 +616,10 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 				throw new ArgumentException("Output Path Not Set");
 			}
 
-			if(Directory.Exists(m_outputPath + "\\" + directoryName) == true)
+			if(Directory.Exists(Path.Combine(m_outputPath, directoryName)) == true)
 			{
 				// Recursive delete removes every file in the feed folder.
-				Directory.Delete(m_outputPath + "\\" + directoryName, true);
+				Directory.Delete(Path.Combine(m_outputPath, directoryName), true);
 			}
 		}
 		#endregion

@@ -96,7 +96,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 
 			if(m_config.RemoveOldPosts)
 			{
-				string	downloadFolder  = m_config.OutputPath + "\\" + this.DirectoryName;
+				string	downloadFolder  = Path.Combine(m_config.OutputPath, this.DirectoryName);
 				
 				if(Directory.Exists(downloadFolder))
 				{
@@ -252,7 +252,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 		/// </summary>
 		private void CreatePostImage(Post post)
 		{
-			string		downloadFolder  = m_config.OutputPath + "\\" + DirectoryName;
+			string		downloadFolder  = Path.Combine(m_config.OutputPath, DirectoryName);
 			int			pageNumber      = 1;
 			Font		font            = new Font(m_config.PostFont, m_config.PostFontSize); 
 			SizeF		size			= new SizeF();
@@ -288,7 +288,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 					if(lineSize.Height >= 768)
 					{
 						size = graphics.MeasureString(sb.ToString(), font);
-						CreateImage(downloadFolder + "\\" + title + "-Page_" + pageNumber + ".png", sb.ToString(), font, size);	
+						CreateImage(Path.Combine(downloadFolder, title + "-Page_" + pageNumber + ".png"), sb.ToString(), font, size);	
 						sb.Length = 0;
 						pageNumber++;	
 					}
@@ -300,7 +300,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 			if(sb.Length > 0)
 			{
 				size = graphics.MeasureString(sb.ToString(), font);
-				CreateImage(downloadFolder + "\\" + title + "-Page_" + pageNumber + ".png", sb.ToString(), font, size);	
+				CreateImage(Path.Combine(downloadFolder, title + "-Page_" + pageNumber + ".png"), sb.ToString(), font, size);	
 			}
 			
 			graphics.Dispose();

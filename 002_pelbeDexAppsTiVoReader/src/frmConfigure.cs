@@ -719,7 +719,7 @@ namespace pelbeDex.Apps.TiVoReader
 			// Stored as a full path under the startup folder's render directory. LoadStyleSheets
 			// compares against the same form when picking the selection to show. SelectedItem is
 			// null when no .xslt files were found.
-			m_config.XsltPath = Application.StartupPath + @"\render\" + cbStyleSheet.SelectedItem.ToString();
+			m_config.XsltPath = System.IO.Path.Combine(System.IO.Path.Combine(Application.StartupPath, "render"), cbStyleSheet.SelectedItem.ToString());
 
 			m_config.PostFont = m_postFontName;
 			m_config.PostFontSize = m_postFontSize;
@@ -750,14 +750,14 @@ namespace pelbeDex.Apps.TiVoReader
 
 		private void LoadStyleSheets()
 		{
-			string stylesheetDir = Application.StartupPath + @"\render";
+			string stylesheetDir = System.IO.Path.Combine(Application.StartupPath, "render");
 			
 			if(System.IO.Directory.Exists(stylesheetDir))
 			{
 				foreach(string path in System.IO.Directory.GetFiles(stylesheetDir, "*.xslt"))
 				{
 					// Shows only the file name. Accept rebuilds the full path from it.
-					cbStyleSheet.Items.Add(path.Substring(path.LastIndexOf(@"\")+1));
+					cbStyleSheet.Items.Add(System.IO.Path.GetFileName(path));
 
 					// The match ignores case, since Windows paths are case-insensitive. A stored
 					// path outside the render folder matches nothing and falls back to the first
