@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -76,6 +77,34 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 		}
 	}
 
+	/// <summary>
+	/// Debian's python3-aiosmtpd on the address that the program's app.config names; it prints
+	/// each message it receives.
+	/// </summary>
+	public class MailServer : IDisposable
+	{
+		private StringBuilder m_output = new StringBuilder();
+		private Process m_process;
+
+		public string Received { get { return Support.Output(m_output); } }
+
+		public MailServer()
+		{
+			m_process = Support.Start("/usr/bin/python3", "-u -m aiosmtpd -n -l 127.0.0.1:8025", m_output);
+			Support.WaitFor(delegate
+			{
+				try { new TcpClient("127.0.0.1", 8025).Close(); return true; }
+				catch(SocketException) { return false; }
+			});
+		}
+
+		public void Dispose()
+		{
+			m_process.Kill();
+			m_process.WaitForExit();
+		}
+	}
+
 	public static class Support
 	{
 		/// <summary>The shipped stylesheet, beside the program as the build copies it.</summary>
@@ -110,13 +139,17 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 			return type.GetMethod(name, flags).Invoke(target is Type ? null : target, args);
 		}
 
+		/// <summary>What went wrong inside a WhenOpen action, rethrown by WaitFor.</summary>
+		public static Exception Failure;
+
 		/// <summary>
 		/// Once a form with this caption is open, runs act on that form's own thread, as a user
 		/// at that window would; polled from a WinForms timer on the calling thread's message loop.
 		/// </summary>
-		public static void WhenOpen(string caption, Action<Form> act)
+		public static System.Windows.Forms.Timer WhenOpen(string caption, Action<Form> act)
 		{
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			s_timers.Add(timer);
 			timer.Interval = 100;
 			timer.Tick += delegate
 			{
@@ -125,12 +158,37 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 					if(form.Text == caption && form.Visible)
 					{
 						timer.Stop();
-						form.BeginInvoke(new MethodInvoker(delegate { act(form); }));
+						form.BeginInvoke(new MethodInvoker(delegate
+						{
+							try { act(form); }
+							catch(Exception ex) { Failure = ex; form.Close(); }
+						}));
 						return;
 					}
 				}
 			};
 			timer.Start();
+			return timer;
+		}
+
+		private static ArrayList s_timers = new ArrayList();
+
+		/// <summary>Stops every WhenOpen still waiting for its form.</summary>
+		public static void StopWaiting()
+		{
+			foreach(System.Windows.Forms.Timer timer in s_timers)
+				timer.Dispose();
+			s_timers.Clear();
+		}
+
+		/// <summary>
+		/// A real mouse click on the control (xdotool), so what its handler throws goes through the
+		/// message loop as it does for a user.
+		/// </summary>
+		public static void MouseClick(Control control)
+		{
+			System.Drawing.Point point = control.PointToScreen(new System.Drawing.Point(control.Width / 2, control.Height / 2));
+			Process.Start("xdotool", "mousemove " + point.X + " " + point.Y + " click 1").WaitForExit();
 		}
 
 		public static void Click(Control parent, string text)
@@ -155,12 +213,34 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 		public static void WaitFor(Func<bool> done)
 		{
 			DateTime end = DateTime.Now.AddSeconds(20);
-			while(!done() && DateTime.Now < end)
+			while(!done() && Failure == null && DateTime.Now < end)
 			{
 				Application.DoEvents();
 				Thread.Sleep(50);
 			}
+			if(Failure != null)
+				throw new Exception("A form action failed.", Failure);
 			Assert.True(done());
 		}
+
+		/// <summary>Runs a helper program and pumps messages until its output holds the text.</summary>
+		public static Process Start(string fileName, string arguments, StringBuilder output)
+		{
+			ProcessStartInfo info = new ProcessStartInfo(fileName, arguments);
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			Process process = Process.Start(info);
+			process.OutputDataReceived += delegate(object sender, DataReceivedEventArgs e) { lock(output) output.AppendLine(e.Data); };
+			process.BeginOutputReadLine();
+			return process;
+		}
+
+		public static string Output(StringBuilder output)
+		{
+			lock(output) return output.ToString();
+		}
+
+		/// <summary>The checkout's root, five folders above the tests' output.</summary>
+		public static string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Support).Assembly.Location), "../../../../.."));
 	}
 }
