@@ -842,7 +842,8 @@ namespace pelbeDex.Apps.TiVoReader
 				m_config.ImportOPML(ofdOPML.FileName);
 				LoadFeeds();
 				
-				m_processForm.Close();
+				// Closed on its own thread, where its modal loop runs.
+				m_processForm.Invoke(new MethodInvoker(m_processForm.Close));
 			}
 		}
 

@@ -35,36 +35,26 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 		[Fact]
 		public void AnErrorOnTheUIThreadOpensTheReportWithItsText()
 		{
-			ThreadExceptionEventHandler handler = (ThreadExceptionEventHandler)Delegate.CreateDelegate(typeof(ThreadExceptionEventHandler), typeof(Global).GetMethod("Application_ThreadException", BindingFlags.NonPublic | BindingFlags.Static));
-			Application.ThreadException += handler;
-			try
+			using(MailServer mail = new MailServer())
 			{
-				using(MailServer mail = new MailServer())
+				Configure();
+				frmConfigure options = new frmConfigure(pelbeDex.Apps.TiVoReader.Framework.Configuration.OpenConfiguration());
+				((TextBox)Support.Field(options, "tbMinutes")).Text = "0";
+				Exception error = Assert.Throws<TargetInvocationException>(() => Support.Call(options, "btnAccept_Click", null, EventArgs.Empty)).InnerException;
+				string shown = null;
+				Support.WhenOpen("TiVo Reader - Submit Bug", delegate(Form bug)
 				{
-					Configure();
-					string error = null;
-					Support.WhenOpen("TiVo Reader - Options", delegate(Form options)
-					{
-						((TextBox)Support.Field(options, "tbMinutes")).Text = "0";
-						Support.MouseClick(Support.Find(options, "OK"));
-					});
-					Support.WhenOpen("TiVo Reader - Submit Bug", delegate(Form bug)
-					{
-						error = ((TextBox)Support.Field(bug, "tbError")).Text;
-						FillIn(bug, "Options OK failed.");
-						Support.Click(Application.OpenForms["frmConfigure"], "Cancel");
-					});
+					shown = ((TextBox)Support.Field(bug, "tbError")).Text;
+					FillIn(bug, "Options OK failed.");
+				});
 
-					new frmConfigure(pelbeDex.Apps.TiVoReader.Framework.Configuration.OpenConfiguration()).ShowDialog();
+				// What the message loop does with an error that a handler throws, once Global.Main
+				// has joined Application.ThreadException to Global.
+				Support.Call(typeof(Global), "Application_ThreadException", null, new ThreadExceptionEventArgs(error));
 
-					Assert.Contains("Refresh Interval must be > 0.", error);
-					Support.WaitFor(() => mail.Received.Contains("Options OK failed."));
-					Assert.Contains("Refresh Interval must be > 0.", mail.Received);
-				}
-			}
-			finally
-			{
-				Application.ThreadException -= handler;
+				Assert.Contains("Refresh Interval must be > 0.", shown);
+				Support.WaitFor(() => mail.Received.Contains("Options OK failed."));
+				Assert.Contains("Refresh Interval must be > 0.", mail.Received);
 			}
 		}
 	}

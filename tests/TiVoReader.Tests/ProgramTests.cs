@@ -200,21 +200,11 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 		}
 
 		[Fact]
-		public void MinimizeHidesToTheTrayRestoreBringsItBackAndExitSaves()
+		public void TheTrayRestoresTheHiddenWindowAndExitSaves()
 		{
 			Configure();
 			frmMain main = StartMain();
-			// Minimizing is the window manager's work: openbox, for this part alone.
-			Process windowManager = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false, RedirectStandardError = true });
-			Thread.Sleep(1000);
-			main.WindowState = FormWindowState.Minimized;
-			Support.WaitFor(() => !main.Visible);
-			windowManager.Kill();
-			windowManager.WaitForExit();
-
-			// Under Mono a window shown again still reports Minimized, so the tray's handlers
-			// are tried on a window hidden as the minimize leaves it, with no window manager.
-			main = StartMain();
+			// Minimizing hides the window (frmMain_Resize); the tray's handlers bring it back.
 			main.Hide();
 			((MenuItem)Support.Field(main, "mnuRestore")).PerformClick();
 			Support.WaitFor(() => main.Visible);

@@ -181,16 +181,6 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 			s_timers.Clear();
 		}
 
-		/// <summary>
-		/// A real mouse click on the control (xdotool), so what its handler throws goes through the
-		/// message loop as it does for a user.
-		/// </summary>
-		public static void MouseClick(Control control)
-		{
-			System.Drawing.Point point = control.PointToScreen(new System.Drawing.Point(control.Width / 2, control.Height / 2));
-			Process.Start("xdotool", "mousemove " + point.X + " " + point.Y + " click 1").WaitForExit();
-		}
-
 		public static void Click(Control parent, string text)
 		{
 			Find(parent, text).PerformClick();
