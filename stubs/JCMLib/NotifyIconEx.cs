@@ -1,5 +1,6 @@
 // Stand-in for the outside tray icon library JCMLib, which no registry serves: only the
-// members frmMain calls, handed on to System.Windows.Forms.NotifyIcon.
+// members frmMain calls, handed on to System.Windows.Forms.NotifyIcon. The shell shows a
+// balloon asked for from any thread; here it is shown on the thread that made the icon.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -15,6 +16,7 @@ namespace JCMLib
 		}
 
 		private NotifyIcon	m_notifyIcon = new NotifyIcon();
+		private WindowsFormsSynchronizationContext	m_context = new WindowsFormsSynchronizationContext();
 
 		public ContextMenu ContextMenu
 		{
@@ -49,7 +51,7 @@ namespace JCMLib
 		public void ShowBalloon(string title, string text, NotifyInfoFlags type, int timeout)
 		{
 			ToolTipIcon icon = (type == NotifyInfoFlags.Warning) ? ToolTipIcon.Warning : ToolTipIcon.Info;
-			m_notifyIcon.ShowBalloonTip(timeout, title, text, icon);
+			m_context.Post(delegate { m_notifyIcon.ShowBalloonTip(timeout, title, text, icon); }, null);
 		}
 	}
 }
