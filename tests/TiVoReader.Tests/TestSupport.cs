@@ -213,7 +213,7 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 			Assert.True(done());
 		}
 
-		/// <summary>Runs a helper program and pumps messages until its output holds the text.</summary>
+		/// <summary>Starts a helper program, gathering what it prints into output.</summary>
 		public static Process Start(string fileName, string arguments, StringBuilder output)
 		{
 			ProcessStartInfo info = new ProcessStartInfo(fileName, arguments);
