@@ -834,9 +834,9 @@ namespace pelbeDex.Apps.TiVoReader
 				// ImportOPML blocks this one.
 				System.Threading.Thread t = new System.Threading.Thread(new System.Threading.ThreadStart(ShowProcessing));
 				t.Start();
-				// Waits for the form to show, since closing it before then disposes it and its
+				// Waits for the form's window, since closing it before then disposes it and its
 				// thread's ShowDialog then throws.
-				while(!m_processForm.Visible)
+				while(!m_processForm.IsHandleCreated)
 					System.Threading.Thread.Sleep(10);
 
 				m_config.ImportOPML(ofdOPML.FileName);
