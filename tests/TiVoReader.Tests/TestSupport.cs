@@ -63,12 +63,7 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 
 		public static string Item(string guid, string title, string description)
 		{
-			return "<item><title>" + title + "</title><dc:creator>Ann</dc:creator><pubDate>Tue, 10 Jun 2003 04:00:00 GMT</pubDate><guid>" + guid + "</guid><description>" + SecurityElementEscape(description) + "</description></item>";
-		}
-
-		private static string SecurityElementEscape(string text)
-		{
-			return System.Security.SecurityElement.Escape(text);
+			return "<item><title>" + title + "</title><dc:creator>Ann</dc:creator><pubDate>Tue, 10 Jun 2003 04:00:00 GMT</pubDate><guid>" + guid + "</guid><description>" + System.Security.SecurityElement.Escape(description) + "</description></item>";
 		}
 
 		public void Dispose()
