@@ -18,6 +18,12 @@ namespace JCMLib
 		private NotifyIcon	m_notifyIcon = new NotifyIcon();
 		private WindowsFormsSynchronizationContext	m_context = new WindowsFormsSynchronizationContext();
 
+		public NotifyIconEx()
+		{
+			// The icon leaves the tray at exit: left to the finalizer, it hangs Mono's shutdown.
+			Application.ApplicationExit += delegate { m_notifyIcon.Dispose(); };
+		}
+
 		public ContextMenu ContextMenu
 		{
 			get { return m_notifyIcon.ContextMenu; }
