@@ -107,6 +107,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 						break;
 					}
 				}
+				fontCollection.Dispose();
 
 				if(fontFound)
 					m_postFont = value; 
@@ -278,9 +279,9 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 				if(xmlDoc.SelectSingleNode("/TiVoReader/PostFontStyle") != null)
 					config.PostFontStyle = (System.Drawing.FontStyle)Enum.Parse(typeof(System.Drawing.FontStyle), xmlDoc.SelectSingleNode("/TiVoReader/PostFontStyle").InnerText, true);
 				if(xmlDoc.SelectSingleNode("/TiVoReader/PostForeColor") != null)
-					config.PostForeColor = System.Drawing.Color.FromName(xmlDoc.SelectSingleNode("/TiVoReader/PostForeColor").InnerText);
+					config.PostForeColor = ReadColor(xmlDoc.SelectSingleNode("/TiVoReader/PostForeColor").InnerText);
 				if(xmlDoc.SelectSingleNode("/TiVoReader/PostBackColor") != null)
-					config.PostBackColor = System.Drawing.Color.FromName(xmlDoc.SelectSingleNode("/TiVoReader/PostBackColor").InnerText);
+					config.PostBackColor = ReadColor(xmlDoc.SelectSingleNode("/TiVoReader/PostBackColor").InnerText);
 				if(xmlDoc.SelectSingleNode("/TiVoReader/DownloadImages") != null)
 					config.DownloadImages = Boolean.Parse(xmlDoc.SelectSingleNode("/TiVoReader/DownloadImages").InnerText);
 				if(xmlDoc.SelectSingleNode("/TiVoReader/RemoveOldPosts") != null)
@@ -290,8 +291,9 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 				if(xmlDoc.SelectSingleNode("/TiVoReader/XsltPath") != null)
 					config.XsltPath = xmlDoc.SelectSingleNode("/TiVoReader/XsltPath").InnerText;
 
-				// If the start with windows app setting exists, start with windows
-				Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+				// If the start with windows app setting exists, start with windows. The key is only
+				// read here, so it is opened read-only, as a user without admin rights may.
+				Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
 				// The key is null when it cannot be opened, and then StartWithWindows keeps its
 				// default of false.
 				if(regKey != null)
@@ -304,6 +306,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 					{
 						config.StartWithWindows = true;
 					}
+					regKey.Close();
 				}
 			}
 
@@ -370,6 +373,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 						regKey.SetValue("TiVoReader.exe", System.Windows.Forms.Application.ExecutablePath);
 					else
 						regKey.DeleteValue("TiVoReader.exe", false);
+					regKey.Close();
 				}
 				#endregion
 
@@ -386,31 +390,32 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 		}
 		/// <summary>
 		/// Duplicates are decided by URL, case-insensitively; a second add of the same URL is
-		/// silently ignored. Throws if OutputPath is empty, after the feed has already been added
-		/// to the list.
+		/// silently ignored. Throws if OutputPath is empty, before the feed is added to the list.
 		/// </summary>
 		public void AddFeed(string name, string url)
 		{
 			if(ContainsFeed(url) == false)
 			{
 				Feed feed = new Feed(name, url, this);
-				m_feeds.Add(feed);
-
 				VerifyFolderExists(feed.DirectoryName);
+
+				m_feeds.Add(feed);
 			}
 		}
 		/// <summary>
-		/// The name comes from the feed's channel title. A null result from GetInformation is still
-		/// added to the list, and reading its DirectoryName then throws.
+		/// The name comes from the feed's channel title. Throws when no feed is found at the URL,
+		/// and nothing is added.
 		/// </summary>
 		public void AddFeed(string url)
 		{
 			if(ContainsFeed(url) == false)
 			{
 				Feed feed = Feed.GetInformation(url, this);
-				m_feeds.Add(feed);
-
+				if(feed == null)
+					throw new ArgumentException("No feed was found at that URL.", "url");
 				VerifyFolderExists(feed.DirectoryName);
+
+				m_feeds.Add(feed);
 			}
 		}
 
@@ -488,7 +493,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 			
 			try
 			{
-				xmlDoc.Load("http://updates.example/files/tivoreader/tivoreaderversion.xml");
+				xmlDoc.Load("https://updates.example/files/tivoreader/tivoreaderversion.xml");
 
 				XmlNode node = xmlDoc.SelectSingleNode("/Update/TiVoReader");
 				
@@ -547,15 +552,30 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 		#endregion
 		#region Private Methods
 		/// <summary>
-		/// Every value is stored through ToString, so a null setting such as an unset PostFont
-		/// throws here.
+		/// Every value is stored through ToString. A null setting, such as a PostFont missing from
+		/// the file that was read, is left out, so it reads back as missing again.
 		/// </summary>
 		private void AppendElement(XmlDocument xmlDoc, string childName, object childText)
 		{
+			if(childText == null)
+				return;
+
 			XmlElement settingNode = xmlDoc.CreateElement(childName);
 			settingNode.InnerText = childText.ToString();
 
 			xmlDoc.DocumentElement.AppendChild(settingNode);
+		}
+		/// <summary>
+		/// Colors are saved by Name: a known color's name, or the ARGB value in hex for any other,
+		/// such as one picked in the color dialog.
+		/// </summary>
+		private static System.Drawing.Color ReadColor(string name)
+		{
+			System.Drawing.Color color = System.Drawing.Color.FromName(name);
+			if(color.IsKnownColor == false)
+				color = System.Drawing.Color.FromArgb(Int32.Parse(name, System.Globalization.NumberStyles.HexNumber));
+
+			return color;
 		}
 		private bool ContainsFeed(string url)
 		{

@@ -194,8 +194,8 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 				// Parse the Posts from the RSS object Document
 				while(reader.Read())
 				{
-					// Any exception while parsing ends the loop quietly, so posts after a bad item
-					// are skipped but earlier ones stay recorded.
+					// Any exception while parsing ends the loop and is passed on to the caller, so
+					// posts after a bad item are skipped but earlier ones stay recorded.
 					if(reader.Depth == 2 && reader.Name == "item" && reader.IsStartElement("item")) // Post
 					{
 						Post post = Post.GetInformation(reader, Config.XsltPath);
@@ -219,9 +219,11 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 			}
 			catch(XmlException)
 			{
+				throw;
 			}
 			catch(Exception)
 			{
+				throw;
 			}
 			finally
 			{
@@ -304,6 +306,8 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 			}
 			
 			graphics.Dispose();
+			bitmap.Dispose();
+			font.Dispose();
 		}
 
 		private void CreateImage(string fileName, string message, Font font, SizeF size)
@@ -311,11 +315,17 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 			Bitmap		bitmap			= new Bitmap(1024, 768, PixelFormat.Format32bppArgb);
 			Graphics	graphics		= Graphics.FromImage(bitmap);
 
-			graphics.FillRectangle(new SolidBrush(m_config.PostBackColor), new Rectangle(0, 0, 1024, 768));
-			graphics.DrawString(message, font, new SolidBrush(m_config.PostForeColor), new Point(0, 0));
+			SolidBrush	backBrush		= new SolidBrush(m_config.PostBackColor);
+			SolidBrush	foreBrush		= new SolidBrush(m_config.PostForeColor);
+
+			graphics.FillRectangle(backBrush, new Rectangle(0, 0, 1024, 768));
+			graphics.DrawString(message, font, foreBrush, new Point(0, 0));
 
 			bitmap.Save(fileName);
 			graphics.Dispose();
+			backBrush.Dispose();
+			foreBrush.Dispose();
+			bitmap.Dispose();
 		}
 		#endregion
 	}

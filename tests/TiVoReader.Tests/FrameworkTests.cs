@@ -22,6 +22,7 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 			first.XsltPath = Support.Stylesheet;
 			first.RefreshInterval = 30;
 			first.PostForeColor = Color.Navy;
+			first.PostBackColor = Color.FromArgb(0x42, 0x5a, 0x23);
 			first.AddFeed("Tech: News!", "http://127.0.0.1:1/a.xml");
 			first.AddFeed("Other", "http://127.0.0.1:1/b.xml");
 			((Feed)first.Feeds[0]).DownloadedPosts.Add(new DownloadedPost("guid-1", new DateTime(2003, 6, 10, 4, 0, 0)));
@@ -31,6 +32,7 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 			Assert.True(second.Configured);
 			Assert.Equal(30, second.RefreshInterval);
 			Assert.Equal("Navy", second.PostForeColor.Name);
+			Assert.Equal(Color.FromArgb(0x42, 0x5a, 0x23).ToArgb(), second.PostBackColor.ToArgb());
 			Assert.Equal(2, second.Feeds.Count);
 			Feed feed = (Feed)second.Feeds[0];
 			Assert.Equal("Tech: News!", feed.Name);
@@ -55,6 +57,9 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 				Assert.Equal("Tech: News!", ((Feed)Assert.Single(config.Feeds)).Name);
 				Assert.True(Directory.Exists(Path.Combine(config.OutputPath, "Tech News")));
 
+				server.Pages["/page.html"] = "<html><body>Not a feed</body></html>";
+				Assert.Throws<ArgumentException>(() => config.AddFeed(server.Root + "page.html"));
+				Assert.Single(config.Feeds);
 				config.OutputPath = "";
 				Assert.Equal("Output Path Not Set", Assert.Throws<ArgumentException>(() => config.AddFeed("Other", server.Root + "other.xml")).Message);
 			}
@@ -90,6 +95,11 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 				Assert.Empty(feed.Posts);
 				Assert.Empty(Directory.GetFiles(folder));
 				Assert.Equal(2, feed.DownloadedPosts.Count);
+
+				// A post whose date cannot be read fails the feed, after the posts before it.
+				server.Pages["/feed.xml"] = FeedServer.Rss("Blog", FeedServer.Item("g3", "Third", "Three"), FeedServer.Item("g4", "Fourth", "Four").Replace("Tue, 10 Jun 2003 04:00:00 GMT", "yesterday"));
+				Assert.Throws<IndexOutOfRangeException>(() => feed.GetPosts());
+				Assert.Equal("g3", ((Post)Assert.Single(feed.Posts)).Guid);
 			}
 		}
 
