@@ -20,8 +20,8 @@ namespace pelbeDex.Apps.TiVoReader
 			// See if we are already running.
 			Process[] processes = Process.GetProcessesByName("TiVoReader");
 
-			// The count includes this process, so 1 means no other instance. Otherwise
-			// processes[0] is assumed to be the other instance and is restored in its place.
+			// The count includes this process, so 1 means no other instance. Otherwise the
+			// other instance, whichever entry it is, is restored in its place.
 			if (processes.Length == 1)
 			{
 				Application.EnableVisualStyles();
@@ -33,8 +33,9 @@ namespace pelbeDex.Apps.TiVoReader
 			else
 			{
 				// Show the current process
-				ShowWindowAsync(processes[0].MainWindowHandle, 2);
-				ShowWindowAsync(processes[0].MainWindowHandle, 9); // SW_RESTORE
+				Process running = processes[0].Id == Process.GetCurrentProcess().Id ? processes[1] : processes[0];
+				ShowWindowAsync(running.MainWindowHandle, 2);
+				ShowWindowAsync(running.MainWindowHandle, 9); // SW_RESTORE
 			}
 		}
 

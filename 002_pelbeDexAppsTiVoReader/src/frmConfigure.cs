@@ -700,6 +700,15 @@ namespace pelbeDex.Apps.TiVoReader
 
 		private void btnAccept_Click(object sender, System.EventArgs e)
 		{	
+			// A minutes box that Int32.Parse below would refuse keeps the dialog open before any
+			// setting changes; the interval box counts only when refresh is on.
+			int minutes;
+			if((this.cbMinutes.Checked && !Int32.TryParse(this.tbMinutes.Text, out minutes)) || !Int32.TryParse(this.tbOldPostsMinutes.Text, out minutes))
+			{
+				MessageBox.Show(this, "Please enter the minutes as a whole number.", "Options", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
+
 			m_config.OutputPath = this.tbBaseFolder.Text;
 			m_config.AutomaticRefresh = this.cbMinutes.Checked;
 
@@ -711,8 +720,7 @@ namespace pelbeDex.Apps.TiVoReader
 			m_config.StartMinimized = this.cbMinimizeStart.Checked;
 			m_config.RemoveOldPosts = this.cbRemovePostsOlder.Checked;
 			// The age limit is read even when removal is unchecked, so this field must hold
-			// whole-number text either way. Int32.Parse throws on empty or non-numeric text, and
-			// the settings are then not saved.
+			// whole-number text either way, as checked above.
 			m_config.OldPostsMinutes = Int32.Parse(this.tbOldPostsMinutes.Text);
 			m_config.DownloadNewPostsOnly = this.cbDownloadNewOnly.Checked;
 
@@ -798,6 +806,7 @@ namespace pelbeDex.Apps.TiVoReader
 				m_config.AddFeed(feedForm.Feed.Name, feedForm.Feed.Url);
 				LoadFeeds();
 			}
+			feedForm.Dispose();
 		}
 
 		private void btnDeleteFeed_Click(object sender, System.EventArgs e)

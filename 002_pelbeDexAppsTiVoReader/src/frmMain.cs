@@ -285,10 +285,9 @@ namespace pelbeDex.Apps.TiVoReader
 			{
 				if (!m_config.StartMinimized)
 				{
-					// Shows the warning from a separate thread so that loading the form is not
-					// held up by the message box.
-					System.Threading.Thread oThread = new System.Threading.Thread(new System.Threading.ThreadStart(ShowConfigurationMessage));
-					oThread.Start();
+					// Shows the warning once loading is done, on the form's own thread, so that
+					// loading the form is not held up by the message box.
+					this.BeginInvoke(new MethodInvoker(ShowConfigurationMessage));
 				}
 				else
 				{
@@ -349,9 +348,10 @@ namespace pelbeDex.Apps.TiVoReader
 			else
 			{
 				// On cancel, the configuration is reloaded from disk, dropping any edits the
-				// dialog made to the shared object. The timer is then restored to match the
-				// reloaded settings.
+				// dialog made to the shared object, and the list takes the reloaded feeds. The
+				// timer is then restored to match the reloaded settings.
 				m_config = Configuration.OpenConfiguration();
+				this.LoadFeeds();
 
 				if (m_config.Configured && m_config.AutomaticRefresh)
 				{
@@ -389,64 +389,85 @@ namespace pelbeDex.Apps.TiVoReader
 					oLVI = (ListViewItem) m_feedsToFinish[0];
 					m_feedsToFinish.RemoveAt(0);
 				}
-				oLVI.SubItems[1].Text = "Processing...";
+				SetFeedStatus(oLVI, "Processing...");
 
 				Feed onePost = (Feed)oLVI.Tag;
 				try
 				{
 					onePost.GetPosts();
-					oLVI.SubItems[1].Text = string.Format("{0} posts retrieved.", onePost.Posts.Count);
+					SetFeedStatus(oLVI, string.Format("{0} posts retrieved.", onePost.Posts.Count));
 				}
 				catch (System.Threading.ThreadAbortException)
 				{
-					oLVI.SubItems[1].Text = "Cancelled Processing.";
+					SetFeedStatus(oLVI, "Cancelled Processing.");
 				}
 				catch (Exception ex)
 				{
-					oLVI.SubItems[1].Text = string.Format("Error: {0}", ex.Message);
+					SetFeedStatus(oLVI, string.Format("Error: {0}", ex.Message));
 				}
-				// Each processed feed adds one step, whether it succeeded, failed or was
-				// cancelled, so the bar reaches Maximum when every feed has been handled.
-				m_currentProgress.Value = m_currentProgress.Value + 1;
+				// Each processed feed adds one step, whether it succeeded or failed, so the bar
+				// reaches Maximum when every feed has been handled. The step is made on the
+				// form's thread, one worker at a time.
+				this.Invoke(new MethodInvoker(delegate { m_currentProgress.Value = m_currentProgress.Value + 1; }));
 			}
 
-			// Only the worker that finds no feed blank or "Processing..." finishes the run. The
-			// status texts act as the shared completion flag, so changing those strings would
-			// break this check.
-			foreach(ListViewItem item in lvFeeds.Items)
+			// Only the first worker that finds no feed blank or "Processing..." finishes the run,
+			// on the form's thread, one worker at a time. The status texts act as the shared
+			// completion flag, so changing those strings would break this check.
+			this.Invoke(new MethodInvoker(delegate
 			{
-				if (item.SubItems[1].Text=="Processing..." || item.SubItems[1].Text=="")
+				foreach(ListViewItem item in lvFeeds.Items)
 				{
-					bPendingFeeds = true;
-				}
-			}
-
-			// Check to see if we have any remaining feeds that need to be processed.
-			if (!bPendingFeeds)
-			{
-				m_toolsGetPosts.Text = "&Get Posts";
-				m_currentProgress.Visible = false;
-				sbMain.Text = "Finished Processing.";
-				m_currentProgress.Visible = false;
-
-				int nNewPosts = 0;
-				foreach(Feed oneFeed in m_config.Feeds)
-				{
-					// Totals DownloadedPosts over every feed. The balloon appears only when the
-					// total is above zero.
-					nNewPosts = nNewPosts + oneFeed.DownloadedPosts.Count;
+					if (item.SubItems[1].Text=="Processing..." || item.SubItems[1].Text=="")
+					{
+						bPendingFeeds = true;
+					}
 				}
 
-				m_currentlyReceiving = false;
-				if (nNewPosts > 0)
+				// Check to see if we have any remaining feeds that need to be processed, and that
+				// no other worker has finished the run.
+				if (!bPendingFeeds && m_currentlyReceiving)
 				{
-					notifyIcon.ShowBalloon("TiVo Reader", string.Format("TiVo Reader successfully downloaded {0} new posts.",nNewPosts) , JCMLib.NotifyIconEx.NotifyInfoFlags.Info, 3000);
-				}
+					m_toolsGetPosts.Text = "&Get Posts";
+					m_currentProgress.Visible = false;
+					sbMain.Text = "Finished Processing.";
+					m_currentProgress.Visible = false;
 
-				GC.Collect();
-				GC.WaitForPendingFinalizers();
-			}
+					int nNewPosts = 0;
+					foreach(Feed oneFeed in m_config.Feeds)
+					{
+						// Totals DownloadedPosts over every feed. The balloon appears only when the
+						// total is above zero.
+						nNewPosts = nNewPosts + oneFeed.DownloadedPosts.Count;
+					}
+
+					m_currentlyReceiving = false;
+					if (nNewPosts > 0)
+					{
+						notifyIcon.ShowBalloon("TiVo Reader", string.Format("TiVo Reader successfully downloaded {0} new posts.",nNewPosts) , JCMLib.NotifyIconEx.NotifyInfoFlags.Info, 3000);
+					}
+
+					GC.Collect();
+					GC.WaitForPendingFinalizers();
+				}
+			}));
 		}
+
+		/// <summary>
+		/// Workers hand each feed's status to the form's thread, which owns the list. Once the
+		/// form is closed, as when the program ends during a run, there is nothing to show it on.
+		/// </summary>
+		private void SetFeedStatus(ListViewItem item, string status)
+		{
+			if (!this.IsHandleCreated)
+				return;
+			if (this.InvokeRequired)
+				this.BeginInvoke(new SetFeedStatusHandler(SetFeedStatus), new object[] { item, status });
+			else
+				item.SubItems[1].Text = status;
+		}
+
+		private delegate void SetFeedStatusHandler(ListViewItem item, string status);
 
 		/// <summary>
 		/// Timer ticks pass false and are ignored while a run is in progress. The menu passes true,
@@ -459,9 +480,8 @@ namespace pelbeDex.Apps.TiVoReader
 			
 			if (m_getPosts1 != null || m_getPosts2 != null || m_getPosts3 != null || m_getPosts4 != null || m_getPosts5 != null)
 			{
-				// Only the Running state counts. A worker in another state, such as blocked on
-				// I/O, does not make this branch cancel the run.
-				if (m_getPosts1.ThreadState == System.Threading.ThreadState.Running || m_getPosts2.ThreadState == System.Threading.ThreadState.Running || m_getPosts3.ThreadState == System.Threading.ThreadState.Running || m_getPosts4.ThreadState == System.Threading.ThreadState.Running || m_getPosts5.ThreadState == System.Threading.ThreadState.Running)
+				// Any worker still alive, also one blocked on I/O, makes this branch cancel the run.
+				if (m_getPosts1.IsAlive || m_getPosts2.IsAlive || m_getPosts3.IsAlive || m_getPosts4.IsAlive || m_getPosts5.IsAlive)
 				{
 					// The timer fired in the middle of an update. Stop the update and return;
 					m_toolsGetPosts.IsEnabled = false;
@@ -480,8 +500,10 @@ namespace pelbeDex.Apps.TiVoReader
 
 				this.m_currentlyReceiving = true;
 
-				// A new progress bar is made for each run, and the old one is cleared off the
-				// status bar.
+				// A new progress bar is made for each run, and the old one is disposed and cleared
+				// off the status bar.
+				if (m_currentProgress != null)
+					m_currentProgress.Dispose();
 				m_currentProgress = new ProgressBar();
 				sbMain.Controls.Clear();
 				sbMain.Controls.Add(m_currentProgress);
@@ -519,6 +541,8 @@ namespace pelbeDex.Apps.TiVoReader
 				m_getPosts3 = new System.Threading.Thread(new System.Threading.ThreadStart(GetPosts));
 				m_getPosts4 = new System.Threading.Thread(new System.Threading.ThreadStart(GetPosts));
 				m_getPosts5 = new System.Threading.Thread(new System.Threading.ThreadStart(GetPosts));
+				// Background threads end with the program, so an exit during a run is not held up.
+				m_getPosts1.IsBackground = m_getPosts2.IsBackground = m_getPosts3.IsBackground = m_getPosts4.IsBackground = m_getPosts5.IsBackground = true;
 
 				m_toolsGetPosts.IsEnabled = true;
 

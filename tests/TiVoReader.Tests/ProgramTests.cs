@@ -3,6 +3,8 @@ using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -75,6 +77,7 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 		/// <summary>Closes what the test left open and takes its tray icons down while X is still there.</summary>
 		public void Dispose()
 		{
+			Control.CheckForIllegalCrossThreadCalls = false;
 			Support.StopWaiting();
 			foreach(Form form in new ArrayList(Application.OpenForms))
 				form.Close();
@@ -127,12 +130,19 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 		}
 
 		[Fact]
-		public void AZeroMinuteRefreshIsRefused()
+		public void AnEmptyOrZeroMinuteRefreshIsRefused()
 		{
 			Configure();
 			frmConfigure options = new frmConfigure(Configuration.OpenConfiguration());
-			((TextBox)Support.Field(options, "tbMinutes")).Text = "0";
+			options.Show();
 			string saved = File.ReadAllText(ConfigFile);
+			bool told = false;
+			Support.WhenOpen("Options", delegate(Form box) { told = true; Support.Click(box, "OK"); });
+			((TextBox)Support.Field(options, "tbMinutes")).Text = "";
+			Support.Call(options, "btnAccept_Click", null, EventArgs.Empty);
+			Assert.True(told);
+
+			((TextBox)Support.Field(options, "tbMinutes")).Text = "0";
 
 			Exception refused = Assert.Throws<TargetInvocationException>(() => Support.Call(options, "btnAccept_Click", null, EventArgs.Empty));
 
@@ -184,18 +194,49 @@ namespace pelbeDex.Apps.TiVoReader.Tests
 				server.Pages["/feed.xml"] = FeedServer.Rss("Alpha", FeedServer.Item("a1", "First", "One"));
 				Configuration config = Configure(server.Root + "feed.xml");
 				string folder = Path.Combine(config.OutputPath, "Alpha");
+				// The workers touch no control from their own threads.
+				Control.CheckForIllegalCrossThreadCalls = true;
 				frmMain main = StartMain();
+				Support.WhenOpen("TiVo Reader - Options", options => Support.Click(options, "Cancel"));
+				MenuItem(main, 1, 2).PerformClick();
 
 				MenuItem(main, 1, 0).PerformClick();
 				Support.WaitFor(() => Status(main) == "Finished Processing.");
-				Assert.Equal("1 posts retrieved.", ((ListView)Support.Field(main, "lvFeeds")).Items[0].SubItems[1].Text);
+				ListView feeds = (ListView)Support.Field(main, "lvFeeds");
+				Assert.Equal("1 posts retrieved.", feeds.Items[0].SubItems[1].Text);
 				Assert.True(File.Exists(Path.Combine(folder, "First-Page_1.png")));
+				// The settings that Exit saves hold the ids of the posts just rendered.
+				Assert.Single(((Feed)((Configuration)Support.Field(main, "m_config")).Feeds[0]).DownloadedPosts);
 
 				server.Pages["/feed.xml"] = FeedServer.Rss("Alpha", FeedServer.Item("a1", "First", "One"), FeedServer.Item("a2", "Second", "Two"));
 				((StatusBar)Support.Field(main, "sbMain")).Text = "";
 				((System.Timers.Timer)Support.Field(main, "tmrPostDownload")).Interval = 200;
 				Support.WaitFor(() => Status(main) == "Finished Processing.");
 				Assert.True(File.Exists(Path.Combine(folder, "Second-Page_1.png")));
+
+				// A run held up by a feed that never answers is cancelled from the menu.
+				TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+				silent.Start();
+				try
+				{
+					config = Configuration.OpenConfiguration();
+					config.AddFeed("Silent", "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/feed.xml");
+					config.SaveConfiguration();
+					Support.WhenOpen("TiVo Reader - Options", options => Support.Click(options, "Cancel"));
+					MenuItem(main, 1, 2).PerformClick();
+					MenuItem(main, 1, 0).PerformClick();
+					Support.WaitFor(() => feeds.Items[0].SubItems[1].Text == "2 posts retrieved." && feeds.Items[1].SubItems[1].Text == "Processing...");
+					Thread worker = new string[] { "m_getPosts1", "m_getPosts2", "m_getPosts3", "m_getPosts4", "m_getPosts5" }.Select(name => (Thread)Support.Field(main, name)).First(thread => thread.IsAlive);
+					Assert.True(worker.IsBackground);
+
+					MenuItem(main, 1, 0).PerformClick();
+					Assert.Equal("Cancelled Download.", Status(main));
+					Support.WaitFor(() => !worker.IsAlive);
+				}
+				finally
+				{
+					silent.Stop();
+				}
 			}
 		}
 
