@@ -365,8 +365,16 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 				dataSet.WriteXml(m_feedInfoLocation, XmlWriteMode.IgnoreSchema);
 				#endregion
 				#region Save Registry Settings
-				// Update Start with Windows app setting
-				Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+				// Update Start with Windows app setting. A user without admin rights may not open the
+				// key for writing, and then it is left as it stands, as when the key is missing.
+				Microsoft.Win32.RegistryKey regKey = null;
+				try
+				{
+					regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+				}
+				catch(System.Security.SecurityException)
+				{
+				}
 				if(regKey != null)
 				{
 					if(m_startWithWindows == true)
