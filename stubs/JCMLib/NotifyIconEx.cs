@@ -1,6 +1,5 @@
 // Stand-in for the outside tray icon library JCMLib, which no registry serves: only the
-// members frmMain calls, handed on to System.Windows.Forms.NotifyIcon. The shell shows a
-// balloon asked for from any thread; here it is shown on the thread that made the icon.
+// members frmMain calls, handed on to System.Windows.Forms.NotifyIcon.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -16,7 +15,6 @@ namespace JCMLib
 		}
 
 		private NotifyIcon	m_notifyIcon = new NotifyIcon();
-		private WindowsFormsSynchronizationContext	m_context = new WindowsFormsSynchronizationContext();
 
 		public NotifyIconEx()
 		{
@@ -57,7 +55,7 @@ namespace JCMLib
 		public void ShowBalloon(string title, string text, NotifyInfoFlags type, int timeout)
 		{
 			ToolTipIcon icon = (type == NotifyInfoFlags.Warning) ? ToolTipIcon.Warning : ToolTipIcon.Info;
-			m_context.Post(delegate { m_notifyIcon.ShowBalloonTip(timeout, title, text, icon); }, null);
+			m_notifyIcon.ShowBalloonTip(timeout, title, text, icon);
 		}
 	}
 }
