@@ -700,10 +700,10 @@ namespace pelbeDex.Apps.TiVoReader
 
 		private void btnAccept_Click(object sender, System.EventArgs e)
 		{	
-			// A minutes box that Int32.Parse below would refuse keeps the dialog open before any
+			// A minutes box that holds no whole number keeps the dialog open before any
 			// setting changes; the interval box counts only when refresh is on.
-			int minutes;
-			if((this.cbMinutes.Checked && !Int32.TryParse(this.tbMinutes.Text, out minutes)) || !Int32.TryParse(this.tbOldPostsMinutes.Text, out minutes))
+			int refreshInterval = 0, oldPostsMinutes;
+			if((this.cbMinutes.Checked && !Int32.TryParse(this.tbMinutes.Text, out refreshInterval)) || !Int32.TryParse(this.tbOldPostsMinutes.Text, out oldPostsMinutes))
 			{
 				MessageBox.Show(this, "Please enter the minutes as a whole number.", "Options", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;
@@ -715,13 +715,13 @@ namespace pelbeDex.Apps.TiVoReader
 			// The interval is parsed only when refresh is on, so a disabled box with bad text is
 			// ignored and the earlier interval is kept.
 			if(m_config.AutomaticRefresh)
-				m_config.RefreshInterval = Int32.Parse(this.tbMinutes.Text);
+				m_config.RefreshInterval = refreshInterval;
 
 			m_config.StartMinimized = this.cbMinimizeStart.Checked;
 			m_config.RemoveOldPosts = this.cbRemovePostsOlder.Checked;
 			// The age limit is read even when removal is unchecked, so this field must hold
 			// whole-number text either way, as checked above.
-			m_config.OldPostsMinutes = Int32.Parse(this.tbOldPostsMinutes.Text);
+			m_config.OldPostsMinutes = oldPostsMinutes;
 			m_config.DownloadNewPostsOnly = this.cbDownloadNewOnly.Checked;
 
 			// Stored as a full path under the startup folder's render directory. LoadStyleSheets
