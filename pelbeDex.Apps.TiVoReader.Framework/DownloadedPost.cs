@@ -8,16 +8,16 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 	public class DownloadedPost
 	{
 		#region Public Properties		
-		private	string msz_Guid;
+		private	string m_guid;
 		private DateTime	m_postDate;
 
-		public string Guid { get { return msz_Guid; } }
+		public string Guid { get { return m_guid; } }
 		public DateTime PostDate { get { return m_postDate; } }
 		#endregion
 		#region Constructor/Destructor
 		public DownloadedPost(string guid, DateTime postDate)
 		{
-			msz_Guid = guid;
+			m_guid = guid;
 			m_postDate = postDate;
 		}
 		#endregion
