@@ -78,7 +78,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 			if(xsltPath == "" || !File.Exists(xsltPath))
 				throw new ArgumentException("XSLT File missing or not set.", "xsltPath");
 
-			string lType = "";
+			string lCreator = "";
 			string lTitle = "";
 			string lPubDate = "";
 			string lGUID = "";
@@ -92,7 +92,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 				if(postXml.Depth == 3 && postXml.Name == "dc:creator" && postXml.IsStartElement(postXml.Name))
 				{
 					postXml.Read();
-					lType = postXml.Value;
+					lCreator = postXml.Value;
 					continue;
 				}
 
@@ -134,7 +134,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 			XmlDocument myDoc = new XmlDocument();
 			myDoc.AppendChild(myDoc.CreateElement("Post"));
 
-			AppendElement(myDoc, "Creator", lType);
+			AppendElement(myDoc, "Creator", lCreator);
 			AppendElement(myDoc, "Title", lTitle);
 			AppendElement(myDoc, "Description", lDescription);
 			// The date is parsed here, so a malformed or empty pubDate throws before the transform
@@ -157,7 +157,7 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 			strDescription = Regex.Replace(strDescription, @"</*br.*?>", Environment.NewLine);
 			strDescription = Regex.Replace(strDescription, @"<.*?>", "");
 
-			return new Post(lType, lTitle, lDescription, lPubDate, lGUID, strDescription);
+			return new Post(lCreator, lTitle, lDescription, lPubDate, lGUID, strDescription);
 		}
 
 		private static DateTime ParseRSSDate(string date)
