@@ -391,11 +391,11 @@ namespace pelbeDex.Apps.TiVoReader
 				}
 				SetFeedStatus(oLVI, "Processing...");
 
-				Feed onePost = (Feed)oLVI.Tag;
+				Feed oFeed = (Feed)oLVI.Tag;
 				try
 				{
-					onePost.GetPosts();
-					SetFeedStatus(oLVI, string.Format("{0} posts retrieved.", onePost.Posts.Count));
+					oFeed.GetPosts();
+					SetFeedStatus(oLVI, string.Format("{0} posts retrieved.", oFeed.Posts.Count));
 				}
 				catch (System.Threading.ThreadAbortException)
 				{
