@@ -493,12 +493,8 @@ namespace pelbeDex.Apps.TiVoReader.Framework
 			string newestVersion	= "";
 			string updateLocation	= "";
 			
-			string appName			= System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileDescription;
 			Version appVersion		= Configuration.ApplicationVersion;
 
-			object[] args			= new object[5];
-			args					= new object[5] { appName, appVersion.Major, appVersion.Minor, appVersion.Build, appVersion.Revision };
-			
 			try
 			{
 				xmlDoc.Load("https://updates.example/files/tivoreader/tivoreaderversion.xml");
