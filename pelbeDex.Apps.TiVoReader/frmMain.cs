@@ -431,7 +431,6 @@ namespace pelbeDex.Apps.TiVoReader
 					m_toolsGetPosts.Text = "&Get Posts";
 					m_currentProgress.Visible = false;
 					sbMain.Text = "Finished Processing.";
-					m_currentProgress.Visible = false;
 
 					int nNewPosts = 0;
 					foreach(Feed oneFeed in m_config.Feeds)
